@@ -1,6 +1,5 @@
 using System;
 using Rhino; using Rhino.Commands; using Rhino.Input.Custom; using Rhino.Input; using Rhino.Geometry; using Rhino.DocObjects; using Rhino.Collections; using Rhino.DocObjects.Tables;
-using AR = Microstran.Arcdata;
 
 namespace ZenviNia 
 {
@@ -20,7 +19,7 @@ namespace ZenviNia
             GetResult gr = go.Get();
             while (gr == GetResult.Option)
                 gr = go.Get();
-            // True reads from the clipboard, false from a file; the last flag allows interactive
+            // True reads from a file, false from the clipboard; the last flag allows interactive
             // prompts only in interactive mode.
             if (!GGRhinoUtil.Instance.openModel(doc, "", iClipboard.CurrentValue, mode == RunMode.Interactive))
                 return Rhino.Commands.Result.Failure;

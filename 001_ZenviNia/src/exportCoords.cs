@@ -1,6 +1,5 @@
 using System;
 using Rhino; using Rhino.Commands; using Rhino.Input.Custom; using Rhino.Input; using Rhino.Geometry; using Rhino.DocObjects; using Rhino.Collections; using Rhino.DocObjects.Tables;
-using AR = Microstran.Arcdata;
 
 namespace ZenviNia 
 {

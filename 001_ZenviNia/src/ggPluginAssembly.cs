@@ -6,7 +6,6 @@ using Eto.Forms;
 using Eto.Drawing;
 using System.IO;
 using ZenviNia.Forms;
-using ARC = Microstran.Arcdata;
 
 namespace ZenviNia
 {
@@ -85,7 +84,7 @@ namespace ZenviNia
             // The extension and description both come from GGRhinoUtil; this list always has
             // exactly one entry.
             strExtension = GGRhinoUtil.Instance.AddFileType(ref strDescr);
-            list.AddFileType(strExtension, strDescr);
+            list.AddFileType(strDescr, strExtension);
             return list;
         }
         protected override bool ReadFile(string filename, int index, RhinoDoc doc, FileReadOptions options)

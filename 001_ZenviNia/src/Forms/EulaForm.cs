@@ -51,9 +51,9 @@ namespace ZenviNia.Forms
         private void Cb_CheckedChanged(object sender, EventArgs e)
         {
             CheckBox cb = sender as CheckBox;
-            // Unticking the box leaves Accept enabled once it has been turned on.
-            if (cb != null && cb.Checked.Value)
-                DefaultButton.Enabled = true;
+            // Accept follows the box: ticking enables it, unticking disables it again.
+            if (cb != null)
+                DefaultButton.Enabled = cb.Checked.Value;
         }
     }
 }

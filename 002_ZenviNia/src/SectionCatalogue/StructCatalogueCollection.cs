@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Xml.Serialization;
 
-using ZenviNia.Structure.Duplicates;
 using ZenviNia.Structure.Props;
 
 namespace ZenviNia.SectionCatalogue
@@ -49,6 +48,7 @@ namespace ZenviNia.SectionCatalogue
                     }
                 }
             }
+            ggBasic.printMessage(strOut);
         }
     }
 }

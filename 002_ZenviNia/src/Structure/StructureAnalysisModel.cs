@@ -206,7 +206,7 @@ namespace ZenviNia.Structure
             }
             mStructureAnalysisLayers.initialise(this, true, false);
             // Nodes are baked when there is at least one node or one load.
-            if (mStructDocOptions.RenderNetworkLoad && mData.Nodes.Last + mData.Loads.Last > 0)
+            if (mStructDocOptions.RenderNetworkLoad && mData.Nodes.Last + mData.LoadsN.Last > 0)
             {
                 bakeNodes(doc);
                 if (doc != null)
@@ -256,21 +256,21 @@ namespace ZenviNia.Structure
             if (LicenseManager.checkLicense(ref message) != LicenseManager.Status.Valid)
             {
                 int baked = 0;
-                // Without a valid licence, at most 150 nodes are drawn. The 151st is drawn and
-                // then the limit message stops the loop.
+                // Without a valid licence, at most 150 nodes are drawn. Reaching the 151st prints
+                // the limit message and stops the loop before it is drawn.
                 int limit = 150;
                 for (int i = 1; i <= iLast; i++)
                 {
                     StructNode structNode = mData.Nodes[i];
                     if (structNode != null)
                     {
-                        structNode.plotToRhGeometry(doc);
                         baked++;
                         if (baked > limit)
                         {
                             ggBasic.printMessage(StringTable.Get(2879) + limit.ToString() + StringTable.Get(2285));
                             return true;
                         }
+                        structNode.plotToRhGeometry(doc);
                     }
                 }
                 return true;
@@ -355,14 +355,14 @@ namespace ZenviNia.Structure
                 }
                 else
                     layerIndex = mStructureAnalysisLayers.ElementsLayer.LayerIndex;
-                structElem.plotToRhGeometry(layerIndex);
                 if (!licensed)
                 {
                     count++;
-                    // Without a licence, numbering stops after 150 elements and returns false.
+                    // Without a licence, numbering stops before the 151st element and returns false.
                     if (count > limit)
                         return false;
                 }
+                structElem.plotToRhGeometry(layerIndex);
             }
             if (RhinoDoc.ActiveDoc != null)
                 RhinoDoc.ActiveDoc.Views.Redraw();

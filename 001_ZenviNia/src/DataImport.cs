@@ -1,0 +1,26 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace ZenviNia
+{
+    static class DataImport
+    {
+        internal static List<string> load(string path) { return File.ReadAllLines(path).ToList(); }
+        /// <summary>
+        /// Cancelling the dialog gives the path "" and null.
+        /// </summary>
+        internal static List<string> loadWithDialog(string filter, out string path)
+        {
+            using (OpenFileDialog dlg = new OpenFileDialog { Filter = filter })
+                path = dlg.ShowDialog() == DialogResult.OK ? dlg.FileName : "";
+            return path == "" ? null : load(path);
+        }
+        internal static List<string> loadFromClipboard()
+        {
+            return Clipboard.GetText().Split(new[] { "\r\n", "\n" }, StringSplitOptions.None).ToList();
+        }
+    }
+}

@@ -1,0 +1,91 @@
+using System.IO;
+using System.Linq;
+using Rhino.Commands;
+using Rhino.DocObjects;
+using Rhino.Geometry;
+using Xunit;
+using ZenviNia.Structure;
+using ZenviNia.Structure.Elements;
+using ZenviNia.Structure.Props;
+using ZenviNia.Structure.StructLoads;
+
+namespace ZenviNia.Tests
+{
+    public class ImportTests : HostTest
+    {
+        [Fact]
+        public void ImportStopsAtTheLicenceCheck()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "zenvinia-import.arc");
+            File.WriteAllLines(file, Model);
+            string output = Capture(() =>
+            {
+                Assert.Equal(Result.Failure, Run("ggImportMicrostran Input=File Enter"));
+                Assert.Equal(Result.Failure, Run("ggImportMicrostran Input=Clipboard Enter"));
+                Assert.False(Doc.Import(file));
+            });
+            Assert.Equal(3, output.Split('\n').Count(l => l.Contains("refused")));
+            Assert.Equal(0, Doc.Objects.Count);
+        }
+
+        [Fact]
+        public void ModelIsReadAndBakedOnLayers()
+        {
+            StructureData data = Read(Model).mData;
+            Assert.Equal(new[] { 4, 3, 2, 1, 2, 1 }, new[] { data.Nodes.Count, data.Elements.Count, data.Props.Count, data.LoadCases.Count, data.LoadsN.Count, data.LoadCombinations.Count });
+            Assert.Equal(new Point3d(4.5, -3, 0), data.Nodes[3].Point);
+            Assert.Equal(new[] { 1e6, 3e6, 2e6 }, new[] { data.Nodes[1].Support.X, data.Nodes[1].Support.Y, data.Nodes[1].Support.Z });
+            Assert.True(data.Nodes[1].Restraint.X && data.Nodes[1].Restraint.ZZ);
+            Assert.Null(data.Nodes[3].Restraint);
+            Assert.Equal(4, data.Elements[2].OrientNode);
+            Assert.Equal(new[] { 2, 3 }, data.Elements[2].NodeIndices);
+            Assert.IsType<StructRHSProperties>(data.Props[1].Properties);
+            Assert.Equal("RHS1", data.Props[1].Name);
+            Assert.Equal(0.00521, data.Props[2].Properties.Area);
+            Assert.IsType<StructLoadNode>(data.LoadsN[1]);
+            Assert.Equal(DIRECTION.Z, ((StructLoadBeamUDL)data.LoadsN[2]).Direction);
+            Assert.Equal(AxisReference.Local, ((StructLoadBeamUDL)data.LoadsN[2]).Axis);
+
+            Assert.Equal(Result.Success, Util.mModel.bakeGeometry(Doc));
+            RhinoObject[] points = Doc.Objects.OfType<PointObject>().ToArray(), curves = Doc.Objects.OfType<CurveObject>().ToArray();
+            Assert.Equal(4, points.Length);
+            Assert.Equal(3, curves.Length);
+            foreach (RhinoObject rhinoObject in points.Concat(curves))
+            {
+                Assert.NotNull(rhinoObject.Attributes.GetUserString(StructureAnalysisModel.USER_STRING_KEY));
+                Assert.True(rhinoObject.Attributes.LayerIndex > 0);
+            }
+            Assert.Same(data.Elements[3], StructElem.Parse(curves[2].Attributes.GetUserString(StructureAnalysisModel.USER_STRING_KEY), Util.mModel));
+            Assert.Equal(new Point3d(0, -3, 0), ((CurveObject)curves[2]).CurveGeometry.PointAtEnd);
+        }
+
+        [Fact]
+        public void VerticalAxisRecordSwitchesTheSwapAndShortLinesAreSkipped()
+        {
+            StructureData data = Read(new[]
+            {
+                "#24854 1 1 2 3",
+                "#24854",
+                "#24899 1 1 2 #25020 1 1",
+                "#20192 #19788",
+                "#24854 2 1 2 3 110100",
+                "#20192 Z",
+                "",
+                "#24854 3 1 2 3 110100",
+                "#24899 2 2 3 #25020 1 1",
+                "#24899 3 2 3 #25907 1 1",
+            }).mData;
+            Assert.Equal(3, data.Nodes.Count);
+            Assert.Equal(new Point3d(1, -3, 2), data.Nodes[1].Point);
+            Assert.Equal(new Point3d(1, -3, 2), data.Nodes[2].Point);
+            Assert.Equal(new Point3d(1, 2, 3), data.Nodes[3].Point);
+            Assert.Equal(new[] { true, false, true, true, false, false }, Flags(data.Nodes[2].Restraint));
+            Assert.Equal(new[] { true, true, false, true, false, false }, Flags(data.Nodes[3].Restraint));
+            Assert.Equal(Vector3d.ZAxis, data.Elements[1].OrientVector);
+            Assert.Equal(Vector3d.YAxis, data.Elements[2].OrientVector);
+            Assert.Equal(-Vector3d.ZAxis, data.Elements[3].OrientVector);
+        }
+
+        static bool[] Flags(StructNodeRestraint r) => new[] { r.X, r.Y, r.Z, r.XX, r.YY, r.ZZ };
+    }
+}
