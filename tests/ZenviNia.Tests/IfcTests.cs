@@ -4,6 +4,7 @@ using Rhino.Commands;
 using Xunit;
 using ZenviNia.Structure;
 using ZenviNia.Structure.Props;
+using ZenviNia.Structure.StructLoads;
 
 namespace ZenviNia.Tests
 {
@@ -48,20 +49,23 @@ namespace ZenviNia.Tests
             Assert.Equal(0.00521, back.Props.Single(p => p.Name == "310UB40.4").Properties.Area);
         }
 
+        static string[] Records(StructureData data) =>
+            data.Nodes.Select(n => n.ToString()).Concat(data.Elements.Select(e => e.ToString())).Concat(data.Props.Select(p => p.ToString()))
+                .Concat(data.LoadCases.SelectMany(c => new[] { c.ToString() }.Concat(data.LoadsN.Where(l => l.Case == c.Number).Select(l => l.ToString())).Concat(new[] { "" })))
+                .SelectMany(r => r.Split('\n')).ToArray();
+
         [Fact]
         public void RecordsReadBackToEqualObjects()
         {
-            StructureData data = Read(Model).mData;
-            string[] records = data.Nodes.Select(n => n.ToString()).Concat(data.Elements.Select(e => e.ToString()))
-                .Concat(data.Props.Select(p => p.ToString())).Concat(new[] { data.LoadCases[1].ToString() })
-                .Concat(data.LoadsN.Select(l => l.ToString())).Concat(new[] { "" })
-                .SelectMany(r => r.Split('\n')).ToArray();
+            StructureData data = Read(Model.Concat(new[]
+            {
+                "#28926 3 LIVE", "#28883 0 -9.81 0", "#30490 2 #30049 Y G + -3 0.25",
+                "#30490 3 #30141 X #30624 + -1 0.2 -2 0.8", "#30490 1 #30474 5 0 0", "",
+            })).mData;
+            string[] records = Records(data);
             new GGRhinoUtil(PlugIn).init();
             StructureData back = Read(records).mData;
-            Assert.Equal(records, back.Nodes.Select(n => n.ToString()).Concat(back.Elements.Select(e => e.ToString()))
-                .Concat(back.Props.Select(p => p.ToString())).Concat(new[] { back.LoadCases[1].ToString() })
-                .Concat(back.LoadsN.Select(l => l.ToString())).Concat(new[] { "" })
-                .SelectMany(r => r.Split('\n')));
+            Assert.Equal(records, Records(back));
             foreach (var node in data.Nodes)
                 Assert.Equal(node.Point, back.Nodes[node.Number].Point);
             Assert.Equal(data.Nodes[1].Restraint.Y, back.Nodes[1].Restraint.Y);
@@ -69,8 +73,10 @@ namespace ZenviNia.Tests
             Assert.Equal(data.Elements[2].OrientNode, back.Elements[2].OrientNode);
             Assert.Equal(((StructRHSProperties)data.Props[1].Properties).FlangeThickness, ((StructRHSProperties)back.Props[1].Properties).FlangeThickness);
             Assert.Equal(data.Props[2].Properties.Iyy, back.Props[2].Properties.Iyy);
-            Assert.Equal("DEAD", back.LoadCases[1].Name);
-            Assert.Equal(data.LoadsN.Select(l => l.GetType()), back.LoadsN.Select(l => l.GetType()));
+            Assert.Equal(new[] { "DEAD", "LIVE" }, back.LoadCases.Select(c => c.Name));
+            Assert.Equal(data.LoadsN.Select(l => l.GetType().Name + l.Case), back.LoadsN.Select(l => l.GetType().Name + l.Case));
+            Assert.Equal(-1, ((StructLoadGravity)back.LoadsN[3]).Gravity.Z, 12);
+            Assert.Equal(0.25, ((StructLoadBeamPoint)back.LoadsN[4]).Position);
         }
     }
 }
