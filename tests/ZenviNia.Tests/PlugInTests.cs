@@ -90,8 +90,9 @@ namespace ZenviNia.Tests
             Read(Model).bakeGeometry(Doc);
             foreach (RhinoObject rhinoObject in Doc.Objects.OfType<PointObject>().Take(2).Concat<RhinoObject>(Doc.Objects.OfType<CurveObject>().Take(1)))
                 rhinoObject.Select(true);
+            Doc.Objects.Select(Doc.Objects.AddPoint(new Rhino.Geometry.Point3d(9, 9, 9), new ObjectAttributes()));
             string output = Capture(() => Assert.Equal(Result.Success, Run("ggMicrostranGetSelectSummary")));
-            Assert.Contains("2 nodes, 1 elements", output);
+            Assert.Contains("4 selected: 2 nodes, 1 elements", output);
         }
 
         [Fact]

@@ -44,7 +44,7 @@ namespace ZenviNia.Structure.Elements
         // The model's element whose key this is, else null.
         internal static StructElem Parse(string key, StructureAnalysisModel model)
         {
-            return model != null && key.StartsWith("E") && int.TryParse(key.Substring(1), out int number) ? model.mData.Elements[number] : null;
+            return model != null && key?.StartsWith("E") == true && int.TryParse(key.Substring(1), out int number) ? model.mData.Elements[number] : null;
         }
         // A new curve (callers transform it): the axis curve when set, else the line between its two nodes.
         internal Curve Curve => mAxisCurve != null ? mAxisCurve.DuplicateCurve() : new LineCurve(Data.Nodes[NodeIndices[0]].Point, Data.Nodes[NodeIndices[1]].Point);

@@ -29,7 +29,7 @@ namespace ZenviNia.Structure.Elements
         // The model's node whose key this is, else null.
         internal static StructNode Parse(StructureAnalysisModel model, string key)
         {
-            return model != null && key.StartsWith("N") && int.TryParse(key.Substring(1), out int number) ? model.mData.Nodes[number] : null;
+            return model != null && key?.StartsWith("N") == true && int.TryParse(key.Substring(1), out int number) ? model.mData.Nodes[number] : null;
         }
         // Attributes of a drawn item: its layer and, when given, its key.
         internal static ObjectAttributes attributes(int layerIndex, string key = null)
