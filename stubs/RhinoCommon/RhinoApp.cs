@@ -56,7 +56,5 @@ namespace Rhino
 
         public bool GetBool(string key, bool defaultValue) => mValues.TryGetValue(key, out object v) ? (bool)v : defaultValue;
         public void SetBool(string key, bool value) => mValues[key] = value;
-        public string GetString(string key, string defaultValue) => mValues.TryGetValue(key, out object v) ? (string)v : defaultValue;
-        public void SetString(string key, string value) => mValues[key] = value;
     }
 }

@@ -194,7 +194,6 @@ namespace Rhino.DocObjects.Tables
         }
 
         public RhinoObject Find(Guid objectId) => mObjects.Find(o => o.Id == objectId);
-        public bool Delete(Guid objectId, bool quiet) => mObjects.RemoveAll(o => o.Id == objectId) > 0;
         public bool Select(Guid objectId) => Find(objectId)?.Select(true) == 1;
         public bool Show(Guid objectId, bool ignoreLayerMode) => Find(objectId) is RhinoObject o && Show(o, ignoreLayerMode);
         public bool Hide(Guid objectId, bool ignoreLayerMode) => Find(objectId) is RhinoObject o && Hide(o, ignoreLayerMode);
