@@ -10,11 +10,12 @@ namespace ZenviNia
     {
         internal static List<string> load(string path) { return File.ReadAllLines(path).ToList(); }
         /// <summary>
-        /// Cancelling the dialog gives the path "" and null.
+        /// Cancelling the dialog gives the path "" and null. A filter the dialog does not accept (one without
+        /// '|', such as a hidden string's placeholder) is not set: the dialog then offers every file.
         /// </summary>
         internal static List<string> loadWithDialog(string filter, out string path)
         {
-            using (OpenFileDialog dlg = new OpenFileDialog { Filter = filter })
+            using (OpenFileDialog dlg = new OpenFileDialog { Filter = filter.Contains("|") ? filter : "" })
                 path = dlg.ShowDialog() == DialogResult.OK ? dlg.FileName : "";
             return path == "" ? null : load(path);
         }

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Rhino.Commands;
@@ -8,6 +10,7 @@ using ZenviNia.Structure;
 using ZenviNia.Structure.Elements;
 using ZenviNia.Structure.Props;
 using ZenviNia.Structure.StructLoads;
+using WinForms = System.Windows.Forms;
 
 namespace ZenviNia.Tests
 {
@@ -57,6 +60,47 @@ namespace ZenviNia.Tests
             }
             Assert.Same(data.Elements[3], StructElem.Parse(curves[2].Attributes.GetUserString(StructureAnalysisModel.USER_STRING_KEY), Util.mModel));
             Assert.Equal(new Point3d(0, -3, 0), ((CurveObject)curves[2]).CurveGeometry.PointAtEnd);
+        }
+
+        [Fact]
+        public void FileIsChosenInTheDialogThenReadAndBaked()
+        {
+            // Past the licence check, as ReadInputAndCreateStructure goes: the open dialog with the hidden
+            // FILE_FILTER, the options dialog, then the records are read and baked.
+            string file = Path.Combine(Path.GetTempPath(), "zenvinia-dialog.arc"), title = null;
+            File.WriteAllLines(file, Model);
+            Answer(dialog =>
+            {
+                dialog.Controls.OfType<WinForms.ComboBox>().Single(c => c.DropDownStyle == WinForms.ComboBoxStyle.DropDown).Text = file;
+                dialog.AcceptButton.PerformClick();
+            });
+            List<string> lines = DataImport.loadWithDialog(StructureAnalysisModel.FILE_FILTER, out string path);
+            Assert.Equal(file, path);
+            Answer(dialog => { title = dialog.Text; dialog.AcceptButton.PerformClick(); });
+            Assert.True(Util.mModel.interpretOptions(true, true));
+            Assert.Equal("Import from file", title);
+            Read(lines);
+            Assert.Equal(Result.Success, Util.mModel.bakeGeometry(Doc));
+            Assert.Equal(4, Doc.Objects.OfType<PointObject>().Count());
+            Assert.Equal(3, Doc.Objects.OfType<CurveObject>().Count());
+
+            Answer(dialog => dialog.CancelButton.PerformClick());
+            Assert.Null(DataImport.loadWithDialog(StructureAnalysisModel.FILE_FILTER, out path));
+            Assert.Equal("", path);
+        }
+
+        // The dialogs are modal: a timer answers the next one shown, as a user would.
+        static void Answer(Action<WinForms.Form> answer)
+        {
+            WinForms.Timer timer = new WinForms.Timer { Interval = 100 };
+            timer.Tick += (sender, e) =>
+            {
+                if (WinForms.Application.OpenForms.Count == 0)
+                    return;
+                timer.Stop();
+                answer(WinForms.Application.OpenForms[0]);
+            };
+            timer.Start();
         }
 
         [Fact]
