@@ -48,6 +48,10 @@ namespace ZenviNia.Tests
             Assert.IsType<StructLoadNode>(data.LoadsN[1]);
             Assert.Equal(DIRECTION.Z, ((StructLoadBeamUDL)data.LoadsN[2]).Direction);
             Assert.Equal(AxisReference.Local, ((StructLoadBeamUDL)data.LoadsN[2]).Axis);
+            // Element 2 starts at node 2 and runs on along -Y: the continuation, not flipped.
+            bool flip = true;
+            Assert.Same(data.Elements[2], Util.mModel.nearestCompatibleElement(-Vector3d.YAxis, data.Nodes[2].Point, 1, 2, true, ref flip));
+            Assert.False(flip);
 
             Assert.Equal(Result.Success, Util.mModel.bakeGeometry(Doc));
             RhinoObject[] points = Doc.Objects.OfType<PointObject>().ToArray(), curves = Doc.Objects.OfType<CurveObject>().ToArray();
@@ -111,6 +115,10 @@ namespace ZenviNia.Tests
                 "#24854 1 1 2 3",
                 "#24854",
                 "#24899 1 1 2 #25020 1 1",
+                "#28926 1 L",
+                "#30088 1 1 2 3 4 5 6",
+                "#28883 0 0 9.81",
+                "",
                 "#20192 #19788",
                 "#24854 2 1 2 3 110100",
                 "#20192 Z",
@@ -118,6 +126,8 @@ namespace ZenviNia.Tests
                 "#24854 3 1 2 3 110100",
                 "#24899 2 2 3 #25020 1 1",
                 "#24899 3 2 3 #25907 1 1",
+                "#28926 2 M",
+                "#30088 3 1 2 3 4 5 6",
             }).mData;
             Assert.Equal(3, data.Nodes.Count);
             Assert.Equal(new Point3d(1, -3, 2), data.Nodes[1].Point);
@@ -128,6 +138,10 @@ namespace ZenviNia.Tests
             Assert.Equal(Vector3d.ZAxis, data.Elements[1].OrientVector);
             Assert.Equal(Vector3d.YAxis, data.Elements[2].OrientVector);
             Assert.Equal(-Vector3d.ZAxis, data.Elements[3].OrientVector);
+            // Loads turn with the node coordinates; the last load case needs no blank line after it.
+            StructLoadNode swapped = (StructLoadNode)data.LoadsN[1], plain = (StructLoadNode)data.LoadsN[3];
+            Assert.Equal(new[] { new Vector3d(1, -3, 2), new Vector3d(4, -6, 5), new Vector3d(0, -1, 0) }, new[] { swapped.Force, swapped.Moment, ((StructLoadGravity)data.LoadsN[2]).Gravity });
+            Assert.Equal(new[] { new Vector3d(1, 2, 3), new Vector3d(4, 5, 6) }, new[] { plain.Force, plain.Moment });
         }
 
         static bool[] Flags(StructNodeRestraint r) => new[] { r.X, r.Y, r.Z, r.XX, r.YY, r.ZZ };

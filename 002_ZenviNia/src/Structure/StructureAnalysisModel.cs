@@ -553,9 +553,9 @@ namespace ZenviNia.Structure
                         {
                             Curve c = newStructElem.Curve;
                             c.Transform(GGRhino.GGRhino.mXformToCAD);
-                            if (c.PointAtEnd.DistanceTo(pt) < mStructDocOptions.mSnapTol)
+                            if (c.PointAtStart.DistanceTo(pt) < mStructDocOptions.mSnapTol)
                             {
-                                Vector3d xx = c.TangentAtEnd;
+                                Vector3d xx = c.TangentAtStart;
                                 xx.Unitize();
                                 Vector3d diff = xx - x;
                                 // A direction equal to the target within tolerance is an exact
@@ -1117,7 +1117,10 @@ namespace ZenviNia.Structure
                     if (path == "")
                         rawLines = DataImport.loadWithDialog(FILE_FILTER, out sFullPath);
                     else
+                    {
+                        rawLines = DataImport.load(path);
                         sFullPath = path;
+                    }
                     mData.FilePath = sFullPath;
                     mData.ModelName = Path.GetFileNameWithoutExtension(sFullPath);
                     if (rawLines == null)
@@ -1300,9 +1303,9 @@ namespace ZenviNia.Structure
         internal bool bakeModel(BakeOptions options)
         {
             string documentPath = options.DocumentPath;
-            // Text output is collected only when it goes to the clipboard, or to a file when not
-            // in COM mode. Otherwise the writers only count items.
-            BakeOptions bakeOptions = new BakeOptions(options.ComBake, options.NewFile, options.PlaceInClipboard || !options.ComBake && !string.IsNullOrEmpty(documentPath), options.BakeAll);
+            // Text output is collected only when it goes to the clipboard or to a file. Otherwise
+            // the writers only count items.
+            BakeOptions bakeOptions = new BakeOptions(options.ComBake, options.NewFile, options.PlaceInClipboard || !string.IsNullOrEmpty(documentPath), options.BakeAll);
             string message = "";
             if (LicenseManager.checkLicense(ref message) != LicenseManager.Status.Valid)
             {
@@ -1330,7 +1333,7 @@ namespace ZenviNia.Structure
                 if (bakeOptions.Output != null)
                     bakeOptions.Output.Append(dataFooter());
                 ggBasic.warningsOLE(true);
-                if (bakeOptions.Output != null)
+                if (options.PlaceInClipboard)
                     Clipboard.SetText(bakeOptions.Output.ToString());
                 if (!string.IsNullOrEmpty(documentPath))
                 {
@@ -1338,9 +1341,8 @@ namespace ZenviNia.Structure
                     // confirm the write took place.
                     if (File.Exists(documentPath))
                         File.Delete(documentPath);
-                    StreamWriter writer = new StreamWriter(documentPath, false, Encoding.GetEncoding(StringTable.Get(5820)));
-                    writer.Write(bakeOptions.Output.ToString());
-                    writer.Close();
+                    using (StreamWriter writer = new StreamWriter(documentPath, false, Encoding.GetEncoding(StringTable.Get(5820))))
+                        writer.Write(bakeOptions.Output.ToString());
                     if (!File.Exists(documentPath))
                         throw new Exception(StringTable.Get(5807) + ZENVINIA_LAYER_NAME + StringTable.Get(5790));
                 }
@@ -1797,13 +1799,15 @@ namespace ZenviNia.Structure
                         try
                         {
                             // Loads whose case is missing or has no IFC load group are skipped.
-                            // Errors are ignored so that other loads are still exported.
+                            // A load that fails is reported, and the other loads are still exported.
                             StructLoadCase lc = mData.LoadCases[t.Case];
                             if (lc != null && lc.ifcLoadGroup != null)
                                 t.CreateIfc(ifcSAM, lc.ifcLoadGroup);
                         }
-                        catch (Exception)
-                        { }
+                        catch (Exception e)
+                        {
+                            ggBasic.printMessage("Load " + t.Number + " was not exported: " + e.Message);
+                        }
                     }
                 }
                 iLast = mData.LoadCombinations.Last + 1;
@@ -2020,7 +2024,7 @@ namespace ZenviNia.Structure
                     string caseName = string.Join(StringTable.Get(29179), fields.ToList().Skip(2));
                     // The line after a load case header decides what kind of case it is. A
                     // combination line starts a factor list; anything else starts plain loads.
-                    fields = StructObj.getFields(lines[++i]);
+                    fields = StructObj.getFields(lines.ElementAtOrDefault(++i));
                     if (fields == null || fields.Count == 0)
                         continue;
                     if (string.Compare(StringTable.Get(28909), fields[0], true) == 0)
@@ -2035,7 +2039,7 @@ namespace ZenviNia.Structure
                             // factor in field 2.
                             factors.Add(double.Parse(fields[2], ggBasic.niDOT));
                             cases.Add(int.Parse(fields[1]));
-                            fields = StructObj.getFields(lines[++i]);
+                            fields = StructObj.getFields(lines.ElementAtOrDefault(++i));
                         }
                         mData.LoadCombinations.Add(new StructLoadCaseCombination(caseNumber, caseName, cases, factors));
                     }
@@ -2049,7 +2053,7 @@ namespace ZenviNia.Structure
                             {
                                 // Gravity components are divided by 9.81, so an input of 9.81
                                 // becomes 1.0 in that direction.
-                                StructLoadGravity gravity = new StructLoadGravity(StringTable.Get(28876), caseNumber, new Vector3d(double.Parse(fields[1], ggBasic.niDOT) / 9.81, double.Parse(fields[swapYZ ? 3 : 2], ggBasic.niDOT) / 9.81, double.Parse(fields[swapYZ ? 2 : 3], ggBasic.niDOT) / 9.81)) { Number = loadNumber++ };
+                                StructLoadGravity gravity = new StructLoadGravity(StringTable.Get(28876), caseNumber, new Vector3d(double.Parse(fields[1], ggBasic.niDOT) / 9.81, double.Parse(fields[swapYZ ? 3 : 2], ggBasic.niDOT) * (swapYZ ? -1 : 1) / 9.81, double.Parse(fields[swapYZ ? 2 : 3], ggBasic.niDOT) / 9.81)) { Number = loadNumber++ };
                                 mData.LoadsN.Add(gravity);
                             }
                             else if (string.Compare(fields[0], StringTable.Get(30490), true) == 0)
@@ -2115,14 +2119,14 @@ namespace ZenviNia.Structure
                             else if (string.Compare(fields[0], StringTable.Get(30088), true) == 0)
                             {
                                 // Node forces and moments use the same Y/Z swap as node
-                                // coordinates, but without negation.
-                                Vector3d force = new Vector3d(double.Parse(fields[2], ggBasic.niDOT), double.Parse(fields[swapYZ ? 4 : 3], ggBasic.niDOT), double.Parse(fields[swapYZ ? 3 : 4], ggBasic.niDOT));
-                                Vector3d moment = new Vector3d(double.Parse(fields[5], ggBasic.niDOT), double.Parse(fields[swapYZ ? 7 : 6], ggBasic.niDOT), double.Parse(fields[swapYZ ? 6 : 7], ggBasic.niDOT));
+                                // coordinates, with the same negation.
+                                Vector3d force = new Vector3d(double.Parse(fields[2], ggBasic.niDOT), double.Parse(fields[swapYZ ? 4 : 3], ggBasic.niDOT) * (swapYZ ? -1 : 1), double.Parse(fields[swapYZ ? 3 : 4], ggBasic.niDOT));
+                                Vector3d moment = new Vector3d(double.Parse(fields[5], ggBasic.niDOT), double.Parse(fields[swapYZ ? 7 : 6], ggBasic.niDOT) * (swapYZ ? -1 : 1), double.Parse(fields[swapYZ ? 6 : 7], ggBasic.niDOT));
                                 mData.LoadsN.Add(new StructLoadNode(int.Parse(fields[1]), caseNumber, 0, force, moment) { Number = loadNumber++ });
                             }
                             // Load lines are read until one yields no fields, which ends the load
                             // case.
-                            fields = StructObj.getFields(lines[++i]);
+                            fields = StructObj.getFields(lines.ElementAtOrDefault(++i));
                         }
                     }
                 }

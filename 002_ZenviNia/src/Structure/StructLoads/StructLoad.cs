@@ -17,7 +17,7 @@ namespace ZenviNia.Structure.StructLoads
         }
     }
 
-    // Gravity factors in g; written in m/s2 with Y and Z as the reader swaps them.
+    // Gravity factors in g; written in m/s2 with Y and Z as the reader swaps them (Z, -Y as for nodes).
     public class StructLoadGravity : StructLoad
     {
         public StructLoadGravity(string name, int loadCase, Vector3d gravity)
@@ -32,7 +32,7 @@ namespace ZenviNia.Structure.StructLoads
 
         public override string ToString()
         {
-            return record(StringTable.Get(28883), Gravity.X * 9.81, Gravity.Z * 9.81, Gravity.Y * 9.81);
+            return record(StringTable.Get(28883), Gravity.X * 9.81, Gravity.Z * 9.81, (0 - Gravity.Y) * 9.81);
         }
     }
 
@@ -58,7 +58,7 @@ namespace ZenviNia.Structure.StructLoads
 
         public override string ToString()
         {
-            return record(StringTable.Get(30088), Node, Force.X, Force.Z, Force.Y, Moment.X, Moment.Z, Moment.Y);
+            return record(StringTable.Get(30088), Node, Force.X, Force.Z, 0 - Force.Y, Moment.X, Moment.Z, 0 - Moment.Y);
         }
     }
 
