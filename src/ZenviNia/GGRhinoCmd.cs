@@ -12,8 +12,7 @@ namespace ZenviNia
         public override string EnglishName => ggPluginAssembly.strCmdPref + "GetSelectSummary";
         protected override Rhino.Commands.Result RunCommand(RhinoDoc doc, RunMode mode)
         {
-            Rhino.Commands.Result rc = GGRhinoUtil.Instance.getSummary();
-            return rc;
+            return GGRhinoUtil.Instance.getSummary();
         }
     }
 
@@ -27,8 +26,7 @@ namespace ZenviNia
         public override string EnglishName => ggPluginAssembly.mLicRequest;
         protected override Rhino.Commands.Result RunCommand(RhinoDoc doc, RunMode mode)
         {
-            Result rc = GGRhinoUtil.Instance.requestLicense();
-            return rc;
+            return GGRhinoUtil.Instance.requestLicense();
         }
     }
     /// <summary>
@@ -40,8 +38,7 @@ namespace ZenviNia
         public override string EnglishName => ggPluginAssembly.strCmdPref + "ZZLicenseUpdate";
         protected override Rhino.Commands.Result RunCommand(RhinoDoc doc, RunMode mode)
         {
-            Result rc = GGRhinoUtil.Instance.updateLicense();
-            return rc;
+            return GGRhinoUtil.Instance.updateLicense();
         }
     }
 }

@@ -15,8 +15,7 @@ namespace ZenviNia
         public override string EnglishName => ggPluginAssembly.strCmdPref + "ExportPoints";
         protected override Rhino.Commands.Result RunCommand(RhinoDoc doc, RunMode mode)
         {
-            Rhino.Commands.Result rc = GGRhinoUtil.Instance.extractNodes();
-            return rc;
+            return GGRhinoUtil.Instance.extractNodes();
         }
     }
 }

@@ -79,11 +79,10 @@ namespace ZenviNia
         protected override FileTypeList AddFileTypes(FileReadOptions options)
         {
             FileTypeList list = new FileTypeList();
-            string strExtension = "";
             string strDescr = "";
             // The extension and description both come from GGRhinoUtil; this list always has
             // exactly one entry.
-            strExtension = GGRhinoUtil.Instance.AddFileType(ref strDescr);
+            string strExtension = GGRhinoUtil.Instance.AddFileType(ref strDescr);
             list.AddFileType(strDescr, strExtension);
             return list;
         }
@@ -91,8 +90,7 @@ namespace ZenviNia
         {
             // openModel gets the file name, with the interactive flag false so no prompts appear
             // during a file read.
-            bool rc = GGRhinoUtil.Instance.openModel(doc, filename, true, false);
-            return rc;
+            return GGRhinoUtil.Instance.openModel(doc, filename, true, false);
         }
         #endregion
         #region Export File Type

@@ -11,9 +11,9 @@ namespace ZenviNia
         protected override Rhino.Commands.Result RunCommand(RhinoDoc doc, RunMode mode)
         {
             // Reports the running plug-in assembly's version, the same value held in mVersion.
-            Assembly ConvIFC = System.Reflection.Assembly.GetExecutingAssembly();
+            Assembly assembly = Assembly.GetExecutingAssembly();
             // Version is dereferenced without a null check, unlike GetName.
-            RhinoApp.Write(ConvIFC.GetName()?.ToString() + " Version " + ConvIFC.GetName().Version.ToString() + "\n");
+            RhinoApp.Write(assembly.GetName()?.ToString() + " Version " + assembly.GetName().Version.ToString() + "\n");
             return Result.Success;
         }
     }
