@@ -57,21 +57,21 @@ namespace ZenviNia.Structure
         }
         internal class MaterialInherit
         {
-            private Dictionary<string, string> directories = new Dictionary<string, string>();
-            internal void add(string a, string b)
+            private Dictionary<string, string> names = new Dictionary<string, string>();
+            internal void add(string name, string inherited)
             {
                 // Keys are stored lower-case, trimmed and converted to ASCII. Lookups apply the
                 // same steps, so matching ignores case and outer spaces.
-                directories[ggBasic.ASCII(a.ToLower().Trim())] = b.Trim();
+                names[ggBasic.ASCII(name.ToLower().Trim())] = inherited.Trim();
             }
-            internal string inherit(string a)
+            internal string inherit(string name)
             {
-                string b = ggBasic.ASCII(a.ToLower().Trim());
-                string ws = "";
-                if (directories.TryGetValue(b, out ws))
-                    return ws;
+                string key = ggBasic.ASCII(name.ToLower().Trim());
+                string inherited = "";
+                if (names.TryGetValue(key, out inherited))
+                    return inherited;
                 // A name with no entry is returned unchanged.
-                return a;
+                return name;
             }
         }
         public class BakeFactory
@@ -161,13 +161,13 @@ namespace ZenviNia.Structure
         }
         internal static MaterialInherit loadDictionary(string fileName, bool toLower)
         {
-            MaterialInherit ws = new MaterialInherit();
+            MaterialInherit dictionary = new MaterialInherit();
             if (!string.IsNullOrEmpty(fileName))
             {
-                if (System.IO.File.Exists(fileName))
+                if (File.Exists(fileName))
                 {
-                    StreamReader lines = new StreamReader(fileName);
-                    string line = lines.ReadLine();
+                    StreamReader reader = new StreamReader(fileName);
+                    string line = reader.ReadLine();
                     while (line != null)
                     {
                         // Blank lines and lines starting with '#' are skipped. Only lines with
@@ -177,17 +177,17 @@ namespace ZenviNia.Structure
                             line = line.Trim();
                             if (line[0] != '#')
                             {
-                                string[] sa = line.Split(StringTable.Get(13582).ToCharArray());
-                                if (sa.Length == 2)
-                                    ws.add(sa[toLower ? 0 : 1], sa[toLower ? 1 : 0]);
+                                string[] pair = line.Split(StringTable.Get(13582).ToCharArray());
+                                if (pair.Length == 2)
+                                    dictionary.add(pair[toLower ? 0 : 1], pair[toLower ? 1 : 0]);
                             }
                         }
-                        line = lines.ReadLine();
+                        line = reader.ReadLine();
                     }
-                    lines.Close();
+                    reader.Close();
                 }
             }
-            return ws;
+            return dictionary;
         }
         #region Structural operations on model
         internal Result bakeGeometry(RhinoDoc doc)
@@ -533,25 +533,25 @@ namespace ZenviNia.Structure
             return true;
         }
 
-        internal ZenviNia.Structure.Elements.StructElem nearestCompatibleElement(Vector3d x, Point3d pt, int node, int N3, bool bStart, ref bool bFlip)
+        internal StructElem nearestCompatibleElement(Vector3d x, Point3d pt, int excludedElem, int node, bool bStart, ref bool bFlip)
         {
-            StructElem ge = null;
+            StructElem nearest = null;
             // Only beams within 45 degrees of the given direction are candidates. Each closer
             // match narrows the limit.
             double dAngle = ggBasic.DEGREES_TO_RADIANS * 45;
             x.Unitize();
-            int ws = mData.Elements.Last;
-            for (int j = 1; j <= ws; j++)
+            int iLast = mData.Elements.Last;
+            for (int j = 1; j <= iLast; j++)
             {
-                StructElem newStructElem = mData.Elements[j];
-                if (newStructElem != null)
+                StructElem structElem = mData.Elements[j];
+                if (structElem != null)
                 {
-                    // The element numbered like the given node value is excluded from the search.
-                    if (newStructElem.isBeam() && newStructElem.Number != node)
+                    // The element numbered excludedElem is left out of the search.
+                    if (structElem.isBeam() && structElem.Number != excludedElem)
                     {
-                        if (newStructElem.NodeIndices[0] == N3)
+                        if (structElem.NodeIndices[0] == node)
                         {
-                            Curve c = newStructElem.Curve;
+                            Curve c = structElem.Curve;
                             c.Transform(GGRhino.GGRhino.mXformToCAD);
                             if (c.PointAtStart.DistanceTo(pt) < mStructDocOptions.mSnapTol)
                             {
@@ -560,11 +560,11 @@ namespace ZenviNia.Structure
                                 Vector3d diff = xx - x;
                                 // A direction equal to the target within tolerance is an exact
                                 // match, with angle 0.
-                                if (diff.IsTiny(RhinoDoc.ActiveDoc.ModelAbsoluteTolerance) == true)
+                                if (diff.IsTiny(RhinoDoc.ActiveDoc.ModelAbsoluteTolerance))
                                 {
                                     dAngle = 0;
                                     bFlip = false;
-                                    ge = newStructElem;
+                                    nearest = structElem;
                                     continue;
                                 }
                                 else
@@ -576,14 +576,14 @@ namespace ZenviNia.Structure
                                     {
                                         dAngle = dA;
                                         bFlip = false;
-                                        ge = newStructElem;
+                                        nearest = structElem;
                                     }
                                 }
                             }
                         }
-                        if (newStructElem.NodeIndices[1] == N3)
+                        if (structElem.NodeIndices[1] == node)
                         {
-                            Curve c = newStructElem.Curve;
+                            Curve c = structElem.Curve;
                             c.Transform(GGRhino.GGRhino.mXformToCAD);
                             if (c.PointAtEnd.DistanceTo(pt) < mStructDocOptions.mSnapTol)
                             {
@@ -591,11 +591,11 @@ namespace ZenviNia.Structure
                                 // and the element is marked for flipping.
                                 Vector3d xx = c.PointAtEnd - c.PointAtStart;
                                 xx.Unitize();
-                                if ((xx - x).IsTiny(RhinoDoc.ActiveDoc.ModelAbsoluteTolerance) == true)
+                                if ((xx - x).IsTiny(RhinoDoc.ActiveDoc.ModelAbsoluteTolerance))
                                 {
                                     dAngle = 0;
                                     bFlip = true;
-                                    ge = newStructElem;
+                                    nearest = structElem;
                                 }
                                 else
                                 {
@@ -605,7 +605,7 @@ namespace ZenviNia.Structure
                                     {
                                         dAngle = dA;
                                         bFlip = true;
-                                        ge = newStructElem;
+                                        nearest = structElem;
                                     }
                                 }
                             }
@@ -614,9 +614,9 @@ namespace ZenviNia.Structure
                 }
             }
             // Only the final chosen element is flipped, and only once.
-            if (ge != null && bFlip == true)
-                ge.flipElem();
-            return ge;
+            if (nearest != null && bFlip)
+                nearest.flipElem();
+            return nearest;
         }
         internal bool plotFromLayers()
         {
@@ -631,14 +631,14 @@ namespace ZenviNia.Structure
                 {
                     // Only the part before the first separator identifies the item.
                     string key = sData.Split(StringTable.Get(4057).ToCharArray())[0];
-                    StructElem ge = StructElem.Parse(key, this);
-                    if (ge != null)
+                    StructElem structElem = StructElem.Parse(key, this);
+                    if (structElem != null)
                     {
                         RhinoDoc.ActiveDoc.Objects.Show(rhinoObject, true);
                         // The render object of the stored element is shown too, when it exists.
-                        StructElem gmp = mData.Elements[ge.Number];
-                        if (gmp != null)
-                            RhinoDoc.ActiveDoc.Objects.Show(gmp.RenderId, true);
+                        StructElem stored = mData.Elements[structElem.Number];
+                        if (stored != null)
+                            RhinoDoc.ActiveDoc.Objects.Show(stored.RenderId, true);
                     }
                     else if (StructNode.Parse(this, key) != null)
                         RhinoDoc.ActiveDoc.Objects.Show(rhinoObject, true);
@@ -1041,10 +1041,9 @@ namespace ZenviNia.Structure
             }
         }
 
-        internal DialogResult select(StructListType st, bool bSelect, bool bHidden, string sData)
+        internal DialogResult select(StructListType type, bool bSelect, bool bHidden, string groupName)
         {
-            string groupName = sData;
-            string[] names = mData.Groups.names(st);
+            string[] names = mData.Groups.names(type);
             // An empty name asks the user to pick a group. Cancelling returns the dialog result
             // unchanged.
             if (groupName == "")
@@ -1063,15 +1062,15 @@ namespace ZenviNia.Structure
                 if (string.Compare(names[i], groupName, true) == 0)
                     break;
             }
-            StructList sLC;
+            StructList group;
             // A name that matches no group becomes a temporary list of the requested type built
             // from that name.
             if (i > last)
-                sLC = new StructList(0, StringTable.Get(1157), st, groupName, null);
+                group = new StructList(0, StringTable.Get(1157), type, groupName, null);
             else
-                sLC = mData.Groups.getByName(groupName);
-            sLC.reset();
-            if (filterFirst(sLC, bSelect, bHidden, mData.Groups))
+                group = mData.Groups.getByName(groupName);
+            group.reset();
+            if (filterFirst(group, bSelect, bHidden, mData.Groups))
                 return DialogResult.OK;
             else
                 return DialogResult.Abort;
@@ -1156,9 +1155,9 @@ namespace ZenviNia.Structure
         {
             if (useDialog)
             {
-                InterpretOptions iw = new InterpretOptions(fromFile);
-                iw.ShowDialog();
-                return iw.DialogResult == DialogResult.OK;
+                InterpretOptions dialog = new InterpretOptions(fromFile);
+                dialog.ShowDialog();
+                return dialog.DialogResult == DialogResult.OK;
             }
             GetOption getOption = new GetOption();
             getOption.SetCommandPrompt(StringTable.Get(4355));
