@@ -129,7 +129,7 @@ namespace ZenviNia.Structure
         /// <summary>
         /// Model information for bake process
         /// </summary>
-        internal StructureAnalysisModel.ModelInformation DataInfo = new ModelInformation();
+        internal ModelInformation DataInfo = new ModelInformation();
         internal bool DivideByAmplifyFactor = true;
         internal int DocName = 1;
 
@@ -152,9 +152,7 @@ namespace ZenviNia.Structure
         internal StructureAnalysisModel(StructureAnalysisModel model) : this(model.mData.Tolerance) { mData = new StructureData(this, model.mData); }
         internal int sendModelToRhino(bool selectableNodesElements)
         {
-            Layer layer = mStructureAnalysisLayers.Layer(ZENVINIA_LAYER_NAME, false);
-            StructureData data = mData;
-            if (data != null)
+            if (mData != null)
                 mData.sendModelToRhino(selectableNodesElements);
             mStructureAnalysisLayers.mCleanModel = false;
             return 0;
@@ -194,7 +192,7 @@ namespace ZenviNia.Structure
         {
             // The dot number format is used for the whole bake. The caller's format is put back at
             // the end.
-            System.Globalization.NumberFormatInfo initialNumberFormat = ggBasic.ni;
+            NumberFormatInfo initialNumberFormat = ggBasic.ni;
             ggBasic.ni = ggBasic.niDOT;
             // The modeless form is disabled while baking and re-enabled only if it was visible to
             // start with.
@@ -600,7 +598,7 @@ namespace ZenviNia.Structure
                                 else
                                 {
                                     double dA = Vector3d.Multiply(x, xx) / x.Length / xx.Length;
-                                    dA = System.Math.Acos(dA);
+                                    dA = Math.Acos(dA);
                                     if (dA < dAngle)
                                     {
                                         dAngle = dA;
@@ -1130,7 +1128,7 @@ namespace ZenviNia.Structure
             {
                 // Clipboard text is parsed with the current culture's number format.
                 ggBasic.ni = NumberFormatInfo.CurrentInfo;
-                if (Clipboard.ContainsText() == false)
+                if (!Clipboard.ContainsText())
                 {
                     MessageBox.Show("Text Format Storage not available on Clipboard. Copy from other Model First", "Text not found!", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     return false;
@@ -1262,12 +1260,12 @@ namespace ZenviNia.Structure
                 if (structElem.isBeam())
                 {
                     // Elements that are neither beams nor finite elements appear in no list.
-                    beams.Add((IStructBeam)structElem);
+                    beams.Add(structElem);
                     strings.Add(structElem.ToString());
                 }
                 else if (structElem.isFiniteElement())
                 {
-                    finiteElements.Add((IStructFiniteElement)structElem);
+                    finiteElements.Add(structElem);
                     finiteStrings.Add(structElem.ToString());
                 }
             }
@@ -1606,39 +1604,39 @@ namespace ZenviNia.Structure
             if (cto.GenerateStructureAnalysis)
             {
                 // When an analysis model is generated, the coordination view is changed to the
-                // not-assigned view of the same schema. Other views with an underlying value below
-                // 5 move to the IFC4 not-assigned view.
+                // not-assigned view of the same schema. Other views below the IFC2x3 not-assigned
+                // view move to the IFC4 not-assigned view.
                 if (mv == ZenviNia.Ifc.ModelView.Ifc2x3Coordination)
                     mv = ZenviNia.Ifc.ModelView.Ifc2x3NotAssigned;
-                else if ((int)mv < 5)
+                else if (mv < ZenviNia.Ifc.ModelView.Ifc2x3NotAssigned)
                     mv = ZenviNia.Ifc.ModelView.Ifc4NotAssigned;
             }
             ZenviNia.Ifc.DatabaseIfc dbIfc = new ZenviNia.Ifc.DatabaseIfc(mv);
             // Owner history is not generated for this export.
             dbIfc.Factory.Options.GenerateOwnerHistory = false;
             string imageFilePath = "";
-            string buldingName = "Structure", projectName = "Structure", buldingDescr = "Structural Analysis Model";
+            string buildingName = "Structure", projectName = "Structure", buildingDescr = "Structural Analysis Model";
             if (DataInfo != null && !string.IsNullOrEmpty(DataInfo.Title))
             {
                 projectName = DataInfo.Title;
-                buldingName = DataInfo.Title;
+                buildingName = DataInfo.Title;
             }
-            ZenviNia.Ifc.IfcBuilding building = new ZenviNia.Ifc.IfcBuilding(dbIfc, buldingName) { Description = buldingDescr };
+            ZenviNia.Ifc.IfcBuilding building = new ZenviNia.Ifc.IfcBuilding(dbIfc, buildingName) { Description = buildingDescr };
             ZenviNia.Ifc.IfcProject project = new ZenviNia.Ifc.IfcProject(building, projectName, ZenviNia.Ifc.IfcUnitAssignment.Length.Metre);
             project.UnitsInContext.setMetre();
             int iLast = mData.GridLines.Last + 1;
             List<ZenviNia.Ifc.IfcGridAxis> horizontal = new List<ZenviNia.Ifc.IfcGridAxis>(), vertical = new List<ZenviNia.Ifc.IfcGridAxis>();
             for (int iGrid = 1; iGrid < iLast; iGrid++)
             {
-                StructGridLine sgl = mData.GridLines[iGrid];
-                if (sgl != null)
+                StructGridLine gridLine = mData.GridLines[iGrid];
+                if (gridLine != null)
                 {
-                    ZenviNia.Ifc.IfcGridAxis ifcGridAxis = sgl.CreateGridAxis(dbIfc);
+                    ZenviNia.Ifc.IfcGridAxis ifcGridAxis = gridLine.CreateGridAxis(dbIfc);
                     if (ifcGridAxis != null)
                     {
                         // Grid axes whose names contain a digit go in the first list; all other
                         // axes go in the second.
-                        if (sgl.Name.Any(char.IsDigit))
+                        if (gridLine.Name.Any(char.IsDigit))
                             horizontal.Add(ifcGridAxis);
                         else
                             vertical.Add(ifcGridAxis);
@@ -1651,9 +1649,9 @@ namespace ZenviNia.Structure
             List<ZenviNia.Ifc.IfcBuildingStorey> storeys = new List<ZenviNia.Ifc.IfcBuildingStorey>();
             for (int iGrid = 1; iGrid < iLast; iGrid++)
             {
-                StructGridPlane sgl = mData.GridPlanes[iGrid];
+                StructGridPlane gridPlane = mData.GridPlanes[iGrid];
                 // Grid planes without planes do not produce storeys.
-                if (sgl == null || !sgl.mHasPlanes)
+                if (gridPlane == null || !gridPlane.mHasPlanes)
                     continue;
                 int j = 0;
                 for (; j < storeys.Count; j++)
@@ -1661,33 +1659,33 @@ namespace ZenviNia.Structure
                     // Storeys are kept sorted by elevation with an insertion scan. The comparison
                     // is strict, so a storey with the same elevation goes after the existing ones.
                     // For example, inserting 3 into [0, 3, 6] gives [0, 3, 3(new), 6].
-                    if (storeys[j].Elevation > sgl.Elevation)
+                    if (storeys[j].Elevation > gridPlane.Elevation)
                         break;
                 }
-                storeys.Insert(j, new ZenviNia.Ifc.IfcBuildingStorey(building, sgl.Name, sgl.Elevation));
+                storeys.Insert(j, new ZenviNia.Ifc.IfcBuildingStorey(building, gridPlane.Name, gridPlane.Elevation));
             }
             iLast = mData.Stories.Last + 1;
             for (int iGrid = 1; iGrid < iLast; iGrid++)
             {
-                BuildingStory bs = mData.Stories[iGrid];
-                if (bs == null)
+                BuildingStory story = mData.Stories[iGrid];
+                if (story == null)
                     continue;
                 int j = 0;
                 for (; j < storeys.Count; j++)
                 {
-                    if (storeys[j].Elevation > bs.mElevation)
+                    if (storeys[j].Elevation > story.mElevation)
                         break;
                 }
                 // Building stories join the same sorted list, so grid plane storeys and story
                 // storeys are interleaved by elevation.
-                storeys.Insert(j, new ZenviNia.Ifc.IfcBuildingStorey(building, bs.Name, bs.mElevation));
+                storeys.Insert(j, new ZenviNia.Ifc.IfcBuildingStorey(building, story.Name, story.mElevation));
             }
 
             for (int iM = 1, icM = mData.Materials.Last + 1; iM < icM; iM++)
             {
-                StructMaterial cc = mData.Materials[iM];
-                if (cc != null)
-                    cc.createIfc(dbIfc, prvDoc);
+                StructMaterial material = mData.Materials[iM];
+                if (material != null)
+                    material.createIfc(dbIfc, prvDoc);
             }
             ZenviNia.Ifc.IfcStructuralAnalysisModel ifcSAM = null;
             if (cto.GenerateStructureAnalysis)
@@ -1696,9 +1694,9 @@ namespace ZenviNia.Structure
                 iLast = mData.Nodes.Last + 1;
                 for (int iN = 1; iN < iLast; iN++)
                 {
-                    StructNode sn = mData.Nodes[iN];
-                    if (sn != null)
-                        sn.createIfc(ifcSAM, cto, new List<int>());
+                    StructNode structNode = mData.Nodes[iN];
+                    if (structNode != null)
+                        structNode.createIfc(ifcSAM, cto, new List<int>());
                 }
             }
             List<ZenviNia.Ifc.IfcStructuralSurfaceMember.Storey> ifcLevels = storeys.ConvertAll(x => new ZenviNia.Ifc.IfcStructuralSurfaceMember.Storey(x));
@@ -1729,19 +1727,19 @@ namespace ZenviNia.Structure
 
             foreach (ZenviNia.Ifc.IfcStructuralSurfaceMember.Storey level in ifcLevels)
             {
-                ZenviNia.Ifc.IfcSpatialElement level1 = level.IfcStorey;
+                ZenviNia.Ifc.IfcSpatialElement container = level.IfcStorey;
                 // With exactly one storey, slabs are placed in the building rather than in the
                 // storey.
                 if (storeys.Count == 1)
-                    level1 = building;
+                    container = building;
                 foreach (KeyValuePair<int, ZenviNia.Ifc.IfcConnectedFaceSet> planeItem in level.Planes)
                 {
                     Struct2DProp prop = mData.Props2D[planeItem.Key];
                     // Planes whose 2D property or material is missing produce no slab.
-                    StructMaterial cc = prop == null ? null : mData.Materials[prop.mMatIndex];
-                    if (cc != null)
+                    StructMaterial material = prop == null ? null : mData.Materials[prop.mMatIndex];
+                    if (material != null)
                     {
-                        ZenviNia.Ifc.IfcMaterial ifcMaterial = cc.createIfc(dbIfc, prvDoc);
+                        ZenviNia.Ifc.IfcMaterial ifcMaterial = material.createIfc(dbIfc, prvDoc);
                         ZenviNia.Ifc.IfcSlabType ifcSlabType = null;
                         // Slab types are cached by property ID, so every plane using one property
                         // shares one type.
@@ -1760,8 +1758,8 @@ namespace ZenviNia.Structure
                         planeItem.Value.optimizeGeometry(new ZenviNia.Ifc.IfcRepresentationItem.GeometryOptimizeOptions(mData.Tolerance, dbIfc.Tolerance, dbIfc.ToleranceAngleRadians), octree);
                         foreach (ZenviNia.Ifc.IfcFace geometry in planeItem.Value.CfsFaces)
                         {
-                            Rhino.Geometry.Brep _breps = geometry.GetBrep(new ZenviNia.Ifc.IfcRepresentationItem.GeometryGenerateOptions(mData.Tolerance, dbIfc.Tolerance, dbIfc.ToleranceAngleRadians) { Precise = true });
-                            if (_breps != null)
+                            Rhino.Geometry.Brep brep = geometry.GetBrep(new ZenviNia.Ifc.IfcRepresentationItem.GeometryGenerateOptions(mData.Tolerance, dbIfc.Tolerance, dbIfc.ToleranceAngleRadians) { Precise = true });
+                            if (brep != null)
                             {
                                 try
                                 {
@@ -1769,7 +1767,7 @@ namespace ZenviNia.Structure
                                     // The slab is extruded by the negated total layer thickness,
                                     // so it hangs below its face. A face that fails is reported,
                                     // and the remaining faces are still written.
-                                    new ZenviNia.Ifc.IfcSlabStandardCase(level1, ifcSlabType, _breps, -ifcMaterialLayerSet.TotalThickness, true, null, cco, new List<int>());
+                                    new ZenviNia.Ifc.IfcSlabStandardCase(container, ifcSlabType, brep, -ifcMaterialLayerSet.TotalThickness, true, null, cco, new List<int>());
                                 }
                                 catch (Exception e) { ggBasic.printMessage(e.Message); }
                             }
@@ -1785,43 +1783,43 @@ namespace ZenviNia.Structure
                 iLast = mData.LoadCases.Last + 1;
                 for (int lc = 1; lc < iLast; lc++)
                 {
-                    StructLoadCase ws = mData.LoadCases[lc];
-                    if (ws != null)
-                        ws.createIfc(ifcSAM);
+                    StructLoadCase structLoadCase = mData.LoadCases[lc];
+                    if (structLoadCase != null)
+                        structLoadCase.createIfc(ifcSAM);
                 }
                 iLast = mData.LoadsN.Last + 1;
-                for (int load = 1; load < iLast; ++load)
+                for (int i = 1; i < iLast; ++i)
                 {
-                    StructLoad t = mData.LoadsN[load];
-                    if (t != null)
+                    StructLoad load = mData.LoadsN[i];
+                    if (load != null)
                     {
                         try
                         {
                             // Loads whose case is missing or has no IFC load group are skipped.
                             // A load that fails is reported, and the other loads are still exported.
-                            StructLoadCase lc = mData.LoadCases[t.Case];
+                            StructLoadCase lc = mData.LoadCases[load.Case];
                             if (lc != null && lc.ifcLoadGroup != null)
-                                t.CreateIfc(ifcSAM, lc.ifcLoadGroup);
+                                load.CreateIfc(ifcSAM, lc.ifcLoadGroup);
                         }
                         catch (Exception e)
                         {
-                            ggBasic.printMessage("Load " + t.Number + " was not exported: " + e.Message);
+                            ggBasic.printMessage("Load " + load.Number + " was not exported: " + e.Message);
                         }
                     }
                 }
                 iLast = mData.LoadCombinations.Last + 1;
                 for (int lc = 1; lc < iLast; lc++)
                 {
-                    ZenviNia.Structure.StructLoads.StructLoadCaseCombination ws = mData.LoadCombinations[lc];
-                    if (ws != null)
-                        ws.createIfc(ifcSAM, new List<int>());
+                    StructLoadCaseCombination combination = mData.LoadCombinations[lc];
+                    if (combination != null)
+                        combination.createIfc(ifcSAM, new List<int>());
                 }
                 iLast = mData.Groups.Last + 1;
                 for (int lc = 1; lc < iLast; lc++)
                 {
-                    StructList ws = mData.Groups[lc];
-                    if (ws != null)
-                        ws.createIfc(ifcSAM);
+                    StructList group = mData.Groups[lc];
+                    if (group != null)
+                        group.createIfc(ifcSAM);
                 }
             }
             if (imageFilePath != "")
@@ -1835,14 +1833,14 @@ namespace ZenviNia.Structure
             int iLast = mData.Materials.Last + 1;
             for (int iM = 1; iM < iLast; iM++)
             {
-                StructMaterial cc = mData.Materials[iM];
-                if (cc != null)
+                StructMaterial material = mData.Materials[iM];
+                if (material != null)
                 {
-                    ZenviNia.DSTV.Material m1 = new ZenviNia.DSTV.Material(dbDSTV, cc.Name);
-                    m1.E = cc.E;
-                    m1.G = cc.G;
-                    m1.RHO = cc.mMaterialDensity;
-                    m1.ALPHA_T = cc.mAlpha;
+                    ZenviNia.DSTV.Material steelMaterial = new ZenviNia.DSTV.Material(dbDSTV, material.Name);
+                    steelMaterial.E = material.E;
+                    steelMaterial.G = material.G;
+                    steelMaterial.RHO = material.mMaterialDensity;
+                    steelMaterial.ALPHA_T = material.mAlpha;
                 }
             }
             // These three vertices define the axes of the single three-dimensional substructure.
@@ -1851,23 +1849,23 @@ namespace ZenviNia.Structure
             iLast = mData.Nodes.Last + 1;
             for (int iN = 1; iN < iLast; iN++)
             {
-                StructNode n = mData.Nodes[iN];
-                if (n != null)
+                StructNode structNode = mData.Nodes[iN];
+                if (structNode != null)
                 {
-                    ZenviNia.DSTV.Vertex v0 = new ZenviNia.DSTV.Vertex(dbDSTV, n.Number, n.Point.X, n.Point.Y, n.Point.Z);
-                    ZenviNia.DSTV.Node node = new ZenviNia.DSTV.Node(dbDSTV, n.Number, sub, v0);
-                    ZenviNia.DSTV.Boundary_Condition.create(dbDSTV, n, node);
+                    ZenviNia.DSTV.Vertex v0 = new ZenviNia.DSTV.Vertex(dbDSTV, structNode.Number, structNode.Point.X, structNode.Point.Y, structNode.Point.Z);
+                    ZenviNia.DSTV.Node node = new ZenviNia.DSTV.Node(dbDSTV, structNode.Number, sub, v0);
+                    ZenviNia.DSTV.Boundary_Condition.create(dbDSTV, structNode, node);
                 }
             }
-            Dictionary<int, ZenviNia.DSTV.Cross_Section> crs = new Dictionary<int, ZenviNia.DSTV.Cross_Section>();
+            Dictionary<int, ZenviNia.DSTV.Cross_Section> crossSections = new Dictionary<int, ZenviNia.DSTV.Cross_Section>();
             for (int i = 1, icS = mData.Props.Last + 1; i < icS; i++)
             {
-                StructPropSec s = mData.Props[i];
-                if (s != null)
+                StructPropSec section = mData.Props[i];
+                if (section != null)
                 {
-                    ZenviNia.DSTV.Cross_Section csNEw = ZenviNia.DSTV.Cross_Section.createCS(dbDSTV, s);
-                    if (csNEw != null)
-                        crs[s.ID] = csNEw;
+                    ZenviNia.DSTV.Cross_Section crossSection = ZenviNia.DSTV.Cross_Section.createCS(dbDSTV, section);
+                    if (crossSection != null)
+                        crossSections[section.ID] = crossSection;
                 }
             }
             iLast = mData.Elements.Last + 1;
@@ -1879,14 +1877,14 @@ namespace ZenviNia.Structure
                 int[] nodes = elem.NodeIndices;
                 // Only the first two node indices are used. A node number that matches no node
                 // gives a null entry.
-                List<ZenviNia.DSTV.Node> nn = new List<ZenviNia.DSTV.Node>() { dbDSTV.OfType<ZenviNia.DSTV.Node>().FirstOrDefault(n => n.NR == nodes[0]), dbDSTV.OfType<ZenviNia.DSTV.Node>().FirstOrDefault(n => n.NR == nodes[1]) };
+                List<ZenviNia.DSTV.Node> elemNodes = new List<ZenviNia.DSTV.Node>() { dbDSTV.OfType<ZenviNia.DSTV.Node>().FirstOrDefault(n => n.NR == nodes[0]), dbDSTV.OfType<ZenviNia.DSTV.Node>().FirstOrDefault(n => n.NR == nodes[1]) };
                 // The material is looked up at index MaterialIndex + 1 and matched to the steel
                 // material by name.
-                ZenviNia.DSTV.Material m = dbDSTV.OfType<ZenviNia.DSTV.Material>().FirstOrDefault(i => i.BEZ == this.mData.Materials[elem.MaterialIndex + 1].Name);
+                ZenviNia.DSTV.Material steelMaterial = dbDSTV.OfType<ZenviNia.DSTV.Material>().FirstOrDefault(m => m.BEZ == mData.Materials[elem.MaterialIndex + 1].Name);
                 // Elements whose section could not be converted are left out of the export.
-                if (crs.TryGetValue(elem.Prop, out ZenviNia.DSTV.Cross_Section cs))
+                if (crossSections.TryGetValue(elem.Prop, out ZenviNia.DSTV.Cross_Section crossSection))
                 {
-                    new ZenviNia.DSTV.Element(dbDSTV, elem.Number, elem.getBeta(), nn, cs, cs, m);
+                    new ZenviNia.DSTV.Element(dbDSTV, elem.Number, elem.getBeta(), elemNodes, crossSection, crossSection, steelMaterial);
                 }
             }
             return dbDSTV;
@@ -2304,7 +2302,7 @@ namespace ZenviNia.Structure
         /// <returns></returns>
         internal virtual string dataFooter()
         {
-            return ("");
+            return "";
         }
     }
 }
