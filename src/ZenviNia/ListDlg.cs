@@ -3,12 +3,12 @@ using System.Windows.Forms;
 namespace ZenviNia
 {
     /// <summary>
-    /// Picks one name from a list; nomList is the chosen one.
+    /// Picks one name from a list; selectedName is the chosen one.
     /// </summary>
     class ListDlg : Form
     {
         ListBox mList = new ListBox { Dock = DockStyle.Fill };
-        internal string nomList => mList.SelectedItem as string;
+        internal string selectedName => mList.SelectedItem as string;
 
         internal ListDlg(string[] items, string title, string label, string buttonText, bool sorted)
         {

@@ -13,7 +13,7 @@ using ZenviNia.Structure;
 namespace ZenviNia.Tests
 {
     /// <summary>
-    /// Each test starts behind the EULA gate as DESIGN 3 says: a fresh document, a plug-in created by
+    /// Each test starts behind the EULA gate: a fresh document, a plug-in created by
     /// the test, and its GGRhinoUtil initialised, as OnLoad would do once the gate has passed.
     /// </summary>
     public abstract class HostTest
@@ -23,7 +23,7 @@ namespace ZenviNia.Tests
         internal readonly ggPluginAssembly PlugIn = new ggPluginAssembly();
         internal readonly GGRhinoUtil Util;
 
-        // Hidden keywords are StringTable placeholders (DESIGN 4). Y is the file's vertical axis.
+        // Hidden keywords are StringTable placeholders. Y is the file's vertical axis.
         protected static readonly string[] Model =
         {
             "#24854 1 0.0 0.0 0.0 111111",

@@ -1050,7 +1050,7 @@ namespace ZenviNia.Structure
                 DialogResult result = nameList.ShowDialog();
                 if (result != DialogResult.OK)
                     return result;
-                groupName = nameList.nomList;
+                groupName = nameList.selectedName;
             }
             int last = names.GetUpperBound(0);
             int i = 0;
@@ -1366,7 +1366,7 @@ namespace ZenviNia.Structure
                 {
                     StructMaterial structMaterial = mData.Materials[i];
                     // Catalogue materials and empty strings are not written and not counted.
-                    if (structMaterial == null || structMaterial.IsCatalouge)
+                    if (structMaterial == null || structMaterial.IsCatalogue)
                         continue;
                     string s = structMaterial.ToString();
                     if (s == "")

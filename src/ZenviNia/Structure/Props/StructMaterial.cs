@@ -15,7 +15,7 @@ namespace ZenviNia.Structure.Props
         public double G { get; set; }
         public double mMaterialDensity;
         public double mAlpha;
-        public bool IsCatalouge { get; set; }
+        public bool IsCatalogue { get; set; }
 
         // One IfcMaterial per material and export, kept in the provider document.
         internal IfcMaterial createIfc(DatabaseIfc db, StructureModel.ProviderDocument prvDoc)
